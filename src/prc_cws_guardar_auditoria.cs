@@ -210,6 +210,14 @@ namespace GeneXus.Programs {
    public class aprc_cws_guardar_auditoria__afprivado : DataStoreHelperBase, IDataStoreHelper
    {
       private static CursorDef[] def;
+      public ICursor[] getCursors()
+      {
+         cursorDefinitions();
+         return new Cursor[] {
+             new ForEachCursor(def[0])
+         };
+      }
+
       private void cursorDefinitions( )
       {
          if ( def == null )

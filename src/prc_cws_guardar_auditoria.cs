@@ -115,7 +115,7 @@ namespace GeneXus.Programs {
             if ( (pr_afprivado.getStatus(0) == 1) )
             {
                context.Gx_err = 1;
-               Gx_emsg = (String)(context.GetMessage( "GXM_noupdate", ""));
+               Gx_emsg = context.GetMessage( "GXM_noupdate", "");
             }
             else
             {
@@ -125,7 +125,7 @@ namespace GeneXus.Programs {
          }
          catch ( Exception e )
          {
-            AV15msgerror = e.Message.ToString();
+            AV15msgerror = e.Message;
          }
          cleanup();
       }
@@ -154,7 +154,7 @@ namespace GeneXus.Programs {
          A57CWS_Bit_Usu = "";
          A256CWS_Bit_Txt = "";
          A257CWS_Bit_Txt2 = "";
-         A59CWS_Bit_HorCon = (DateTime)(DateTime.MinValue);
+         A59CWS_Bit_HorCon = DateTime.MinValue;
          P004N2_A55CWS_Bit_Id = new long[1] ;
          Gx_emsg = "";
          AV15msgerror = "";
